@@ -33,6 +33,8 @@ namespace TorraVia
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(0x000003), TypeLibFunc(TypeLibFuncFlags.FHidden)]
 		public virtual extern void FireOnUnload();
+		
+		public virtual extern event _IIProcessUnloadObserverEvents_OnUnloadEventHandler OnUnload;
 	}
 	[ComImport]
 	[Guid("C188AD75-5B10-411D-A7C1-2B5DC1F8A174")]
@@ -43,6 +45,12 @@ namespace TorraVia
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(0x000001)]
 		void OnUnload();
+	}
+	[ComEventInterface(typeof(_IIProcessUnloadObserverEvents), typeof(_IIProcessUnloadObserverEvents_EventProvider))]
+	[TypeLibType(TypeLibTypeFlags.FHidden)]
+	public interface _IIProcessUnloadObserverEvents_Event
+	{
+		event _IIProcessUnloadObserverEvents_OnUnloadEventHandler OnUnload;
 	}
 	[ComVisible(false)]
 	public delegate void _IIProcessUnloadObserverEvents_OnUnloadEventHandler();
@@ -81,7 +89,9 @@ namespace TorraVia
 			this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)tmp;
 			this.m_aEventSinkHelpers = new ArrayList();
 		}
-		public void add_OnUnload(TorraVia._IIProcessUnloadObserverEvents_OnUnloadEventHandler h)
+		public event _IIProcessUnloadObserverEvents_OnUnloadEventHandler OnUnload
+		{
+		add
 		{
 			Monitor.Enter(this);
 			try
@@ -94,7 +104,7 @@ namespace TorraVia
 				int dwCookie = 0;
 				this.m_ConnectionPoint.Advise(helper, out dwCookie);
 				helper.m_dwCookie = dwCookie;
-				helper.m_OnUnloadDelegate = h;
+				helper.m_OnUnloadDelegate = value;
 				this.m_aEventSinkHelpers.Add(helper);
 			}
 			finally
@@ -102,7 +112,7 @@ namespace TorraVia
 				Monitor.Exit(this);
 			}
 		}
-		public void remove_OnUnload(TorraVia._IIProcessUnloadObserverEvents_OnUnloadEventHandler h)
+		remove
 		{
 			Monitor.Enter(this);
 			try
@@ -117,7 +127,7 @@ namespace TorraVia
 						do 
 						{
 							helper = (TorraVia._IIProcessUnloadObserverEvents_SinkHelper)this.m_aEventSinkHelpers[index];
-							if (helper.m_OnUnloadDelegate != null && (System.Delegate.Equals(helper.m_OnUnloadDelegate, h)))
+							if (helper.m_OnUnloadDelegate != null && (System.Delegate.Equals(helper.m_OnUnloadDelegate, value)))
 							{
 								this.m_aEventSinkHelpers.RemoveAt(index);
 								this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
@@ -139,13 +149,13 @@ namespace TorraVia
 				Monitor.Exit(this);
 			}
 		}
+		}
 		public _IIProcessUnloadObserverEvents_EventProvider(object pContainer)
 		{
 			this.m_ConnectionPointContainer = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)pContainer;
 		}
 		public void Dispose()
 		{
-			this.Finalize();
 			System.GC.SuppressFinalize(this);
 		}
 	}
@@ -341,6 +351,11 @@ namespace TorraVia
 		[DispId(0x000003)]
 		[return: MarshalAs(UnmanagedType.BStr)]
 		public virtual extern string GetProfileByNumber([In] int lProfNum);
+	}
+	
+	[ComImport, Guid("0B606855-71B2-4995-B00B-4315DE98D4B4"), TypeLibType(TypeLibTypeFlags.FHidden)]
+	public interface OLProfileEnumerator : IOLProfileEnumerator
+	{
 	}
 	
 	[ComImport, Guid("190CA6EA-95EC-4C34-BC63-0EF5BC081897"), TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FHidden)]
