@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Configuration.Install;
 using System.Globalization;
 
 namespace Alsavan.Navision.Example
@@ -21,9 +23,44 @@ namespace Alsavan.Navision.Example
                 Console.WriteLine(utils.resizeImagePercentage(args[1], args[2], float.Parse(args[3], CultureInfo.InvariantCulture)));
             else if (command == "convertWordHTML" && args.Length == 3)
                 Console.WriteLine(utils.convertWordHTML(args[1], args[2]));
+            else if ((command == "install" || command == "uninstall") && args.Length == 2)
+                return install(command == "install", args[1]);
             else
             {
-                Console.WriteLine("usage: NavisionUtils.Example.exe saveImageInNewFormat <file> <destination> <quality> | resizeImage <file> <destination> <width> <height> | resizeImagePercentage <file> <destination> <percent> | convertWordHTML <wordFile> <htmlFile>");
+                Console.WriteLine("usage: NavisionUtils.Example.exe saveImageInNewFormat <file> <destination> <quality> | resizeImage <file> <destination> <width> <height> | resizeImagePercentage <file> <destination> <percent> | convertWordHTML <wordFile> <htmlFile> | install <targetDir> | uninstall <targetDir>");
+                return 1;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Does InstallUtil's part: hands the target folder to the installer and runs it.
+        /// </summary>
+        /// <param name="install">True to install, false to uninstall.</param>
+        /// <param name="targetDir">Install folder, ending in a path separator.</param>
+        /// <returns>Returns 0 if the installer succeeded, otherwise 1.</returns>
+        private static int install(bool install, string targetDir)
+        {
+            NavisionUtils.NavisionUtilsInstaller installer = new NavisionUtils.NavisionUtilsInstaller();
+            installer.Context = new InstallContext();
+            installer.Context.Parameters["DP_TargetDir"] = targetDir;
+            try
+            {
+                if (install)
+                {
+                    Hashtable state = new Hashtable();
+                    installer.Install(state);
+                    Console.WriteLine("Installed in " + state["TargetDir"]);
+                }
+                else
+                {
+                    installer.Uninstall(null);
+                    Console.WriteLine("Uninstalled");
+                }
+            }
+            catch (InstallException ex)
+            {
+                Console.WriteLine(ex.Message);
                 return 1;
             }
             return 0;
