@@ -1,0 +1,169 @@
+// Stand-in for the TorraVia COM server, the native TorraVia x86 DLL that TorraVia4net is the interop of.
+// ole32.c's CoCreateInstance calls ClassFactory.CreateInstance to create its classes.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using TorraVia;
+
+namespace TorraViaServer
+{
+    /// <summary>
+    /// Creates the server's classes by the CLSIDs of the interop's classes.
+    /// </summary>
+    public static class ClassFactory
+    {
+        private static readonly Dictionary<Guid, Type> classes = new Dictionary<Guid, Type>
+        {
+            { typeof(HashCalculatorClass).GUID, typeof(HashCalculator) },
+            { typeof(BSTRConverterClass).GUID, typeof(BSTRConverter) },
+            { typeof(IProcessUnloadObserverClass).GUID, typeof(ProcessUnloadObserver) },
+        };
+
+        /// <summary>
+        /// Creates a class.
+        /// </summary>
+        /// <param name="clsid">The class's CLSID.</param>
+        /// <returns>Returns the new object's IUnknown, or IntPtr.Zero for an unknown CLSID.</returns>
+        public static IntPtr CreateInstance(Guid clsid)
+        {
+            Type type;
+            return classes.TryGetValue(clsid, out type) ? Marshal.GetIUnknownForObject(Activator.CreateInstance(type)) : IntPtr.Zero;
+        }
+    }
+
+    /// <summary>
+    /// MD5 of a text, as lower-case hex of its UTF-8 bytes.
+    /// </summary>
+    [ComVisible(true), ClassInterface(ClassInterfaceType.None)]
+    public class HashCalculator : IHashCalculator
+    {
+        public string CalculateMD5(string bstrText)
+        {
+            using (MD5 md5 = MD5.Create())
+                return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(bstrText)).Select(b => b.ToString("x2")));
+        }
+
+        public string CalcMD5(object pText)
+        {
+            return CalculateMD5(((BSTRConverter)pText).Text);
+        }
+    }
+
+    /// <summary>
+    /// Holds a text for callers whose strings are short, and hands it out in portions.
+    /// </summary>
+    [ComVisible(true), ClassInterface(ClassInterfaceType.None)]
+    public class BSTRConverter : IBSTRConverter
+    {
+        internal string Text = "";
+        private int cursor;
+
+        public int GetNextStringPortion(out string pbstrStrPortion, int lStrLen)
+        {
+            pbstrStrPortion = Text.Substring(cursor, Math.Min(lStrLen, Text.Length - cursor));
+            cursor += pbstrStrPortion.Length;
+            return pbstrStrPortion.Length;
+        }
+
+        public void ResetBSTRCursor()
+        {
+            cursor = 0;
+        }
+
+        public void ResetBSTR()
+        {
+            Text = "";
+            cursor = 0;
+        }
+
+        public void AppendNextStringPortion(string bstrStrPortion)
+        {
+            Text += bstrStrPortion;
+        }
+
+        public int GetBSTRLength()
+        {
+            return Text.Length;
+        }
+    }
+
+    /// <summary>
+    /// Watches for a process to end, and tells the sinks advised on its one connection point.
+    /// </summary>
+    [ComVisible(true), ClassInterface(ClassInterfaceType.None)]
+    public class ProcessUnloadObserver : IIProcessUnloadObserver, IConnectionPointContainer, IConnectionPoint
+    {
+        private readonly Dictionary<int, _IIProcessUnloadObserverEvents> sinks = new Dictionary<int, _IIProcessUnloadObserverEvents>();
+        private int lastCookie;
+
+        public void StartObserving(string bstrProcessName, int lTimeInterval)
+        {
+            Thread observer = new Thread(() =>
+            {
+                while (IsProcessInMemory(bstrProcessName))
+                    Thread.Sleep(lTimeInterval);
+                FireOnUnload();
+            });
+            observer.IsBackground = true;
+            observer.Start();
+        }
+
+        public bool IsProcessInMemory(string bstrProcessName)
+        {
+            string name = bstrProcessName.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) ? bstrProcessName.Substring(0, bstrProcessName.Length - 4) : bstrProcessName;
+            return Process.GetProcesses().Any(process => string.Equals(process.ProcessName, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public void FireOnUnload()
+        {
+            _IIProcessUnloadObserverEvents[] advised;
+            lock (sinks)
+                advised = sinks.Values.ToArray();
+            foreach (_IIProcessUnloadObserverEvents sink in advised)
+                sink.OnUnload();
+        }
+
+        public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP)
+        {
+            ppCP = riid == typeof(_IIProcessUnloadObserverEvents).GUID ? this : null;
+        }
+
+        public void EnumConnectionPoints(out IEnumConnectionPoints ppEnum)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void GetConnectionInterface(out Guid pIID)
+        {
+            pIID = typeof(_IIProcessUnloadObserverEvents).GUID;
+        }
+
+        public void GetConnectionPointContainer(out IConnectionPointContainer ppCPC)
+        {
+            ppCPC = this;
+        }
+
+        public void Advise(object pUnkSink, out int pdwCookie)
+        {
+            lock (sinks)
+                sinks.Add(pdwCookie = ++lastCookie, (_IIProcessUnloadObserverEvents)pUnkSink);
+        }
+
+        public void Unadvise(int dwCookie)
+        {
+            lock (sinks)
+                sinks.Remove(dwCookie);
+        }
+
+        public void EnumConnections(out IEnumConnections ppEnum)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
