@@ -117,7 +117,20 @@ namespace TorraViaServer
         public bool IsProcessInMemory(string bstrProcessName)
         {
             string name = bstrProcessName.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) ? bstrProcessName.Substring(0, bstrProcessName.Length - 4) : bstrProcessName;
-            return Process.GetProcesses().Any(process => string.Equals(process.ProcessName, name, StringComparison.OrdinalIgnoreCase));
+            return Process.GetProcesses().Any(process => string.Equals(nameOf(process), name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        // A process that ends while the list is read has no name any more
+        private static string nameOf(Process process)
+        {
+            try
+            {
+                return process.ProcessName;
+            }
+            catch (InvalidOperationException)
+            {
+                return null;
+            }
         }
 
         public void FireOnUnload()
