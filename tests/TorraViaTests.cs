@@ -20,6 +20,15 @@ namespace Alsavan.Navision.Tests
             return converter;
         }
 
+        private static string outlookProfiles(params string[] folders)
+        {
+            string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            foreach (string folder in folders)
+                Directory.CreateDirectory(Path.Combine(root, folder));
+            Environment.SetEnvironmentVariable("OUTLOOK_PROFILES", root);
+            return root;
+        }
+
         private static string next(BSTRConverter converter, int length)
         {
             string portion;
@@ -69,6 +78,42 @@ namespace Alsavan.Navision.Tests
             observer.StartObserving(name, 50);
             Assert.True(unloaded.WaitOne(TimeSpan.FromSeconds(10)));
             File.Delete(sleep);
+        }
+
+        [Fact]
+        public void OLProfileEnumeratorListsTheProfilesByNumber()
+        {
+            string root = outlookProfiles("Other", "Main");
+            OLProfileEnumerator enumerator = new OLProfileEnumeratorClass();
+
+            Assert.True(enumerator.EnumerateOutlookProfiles());
+            Assert.Equal(2, enumerator.GetProfilesNumber());
+            Assert.Equal(new[] { "", "Main", "Other", "" }, new[] { enumerator.GetProfileByNumber(0), enumerator.GetProfileByNumber(1), enumerator.GetProfileByNumber(2), enumerator.GetProfileByNumber(3) });
+            Environment.SetEnvironmentVariable("OUTLOOK_PROFILES", Path.Combine(root, "missing"));
+            Assert.False(enumerator.EnumerateOutlookProfiles());
+        }
+
+        [Fact]
+        public void OutlookFoldersFindsAPickedFolderByItsIDs()
+        {
+            outlookProfiles("Main/Inbox/Customers", "Other");
+            OutlookFolders folders = new OutlookFoldersClass();
+
+            Console.SetIn(new StringReader("Inbox/Customers\n"));
+            Assert.True(folders.PickOutlookFolder("Main"));
+            BSTRConverter storeID = new BSTRConverterClass(), folderID = new BSTRConverterClass();
+            string portion;
+            while (folders.GetNextStoreIDPortion(out portion, 3) > 0)
+                storeID.AppendNextStringPortion(portion);
+            while (folders.GetNextFolderIDPortion(out portion, 3) > 0)
+                folderID.AppendNextStringPortion(portion);
+            Assert.Equal("Customers", folders.GetFolderNameByID(folderID, storeID, "Main"));
+            Assert.Equal(@"\\Main\Inbox\Customers", folders.GetFolderPathByID(folderID, storeID, "Main"));
+            Assert.Equal("", folders.GetFolderPathByID(folderID, storeID, "Other"));
+
+            Console.SetIn(new StringReader("\nNowhere\n"));
+            Assert.False(folders.PickOutlookFolder("Main"));
+            Assert.False(folders.PickOutlookFolder("Main"));
         }
     }
 }

@@ -36,11 +36,44 @@ namespace TorraVia.Example
                 unloaded.WaitOne();
                 Console.WriteLine("OnUnload");
             }
+            else if (command == "profiles" && args.Length == 1)
+            {
+                OLProfileEnumerator enumerator = new OLProfileEnumeratorClass();
+                if (!enumerator.EnumerateOutlookProfiles())
+                    return 1;
+                for (int number = 1; number <= enumerator.GetProfilesNumber(); number++)
+                    Console.WriteLine(enumerator.GetProfileByNumber(number));
+            }
+            else if (command == "pick" && args.Length == 2)
+                return pick(args[1]);
             else
             {
-                Console.WriteLine("usage: TorraVia.Example.exe md5 <text> | portions <text> <length> | process <name> | observe <name> <intervalMs>");
+                Console.WriteLine("usage: TorraVia.Example.exe md5 <text> | portions <text> <length> | process <name> | observe <name> <intervalMs> | profiles | pick <profile>");
                 return 1;
             }
+            return 0;
+        }
+
+        // Lets the user pick a folder, reads its IDs out as Navision keeps them, then finds the folder by them
+        private static int pick(string profile)
+        {
+            OutlookFolders folders = new OutlookFoldersClass();
+            bool picked = folders.PickOutlookFolder(profile);
+            Console.WriteLine(picked);
+            if (!picked)
+                return 1;
+
+            string storeID = "", folderID = "", portion;
+            folders.ResetStoreIDCursor();
+            while (folders.GetNextStoreIDPortion(out portion, 100) > 0)
+                storeID += portion;
+            folders.ResetFolderIDCursor();
+            while (folders.GetNextFolderIDPortion(out portion, 100) > 0)
+                folderID += portion;
+            Console.WriteLine(storeID);
+            Console.WriteLine(folderID);
+            Console.WriteLine(folders.GetFolderNameByID(fill(folderID, 250), fill(storeID, 250), profile));
+            Console.WriteLine(folders.GetFolderPathByID(fill(folderID, 250), fill(storeID, 250), profile));
             return 0;
         }
 

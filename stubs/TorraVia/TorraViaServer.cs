@@ -1,8 +1,12 @@
-// Stand-in for the TorraVia COM server, the native TorraVia x86 DLL that TorraVia4net is the interop of.
+// Stand-in for the TorraVia COM server, the native TorraVia x86 DLL that TorraVia4net is the interop of,
+// and for the Outlook it reads: Outlook's profiles are the subfolders of the folder named by OUTLOOK_PROFILES,
+// a profile's mail folders the folders under it, and the folder picker reads a folder's path from standard input.
 // ole32.c's CoCreateInstance calls ClassFactory.CreateInstance to create its classes.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
@@ -23,6 +27,8 @@ namespace TorraViaServer
             { typeof(HashCalculatorClass).GUID, typeof(HashCalculator) },
             { typeof(BSTRConverterClass).GUID, typeof(BSTRConverter) },
             { typeof(IProcessUnloadObserverClass).GUID, typeof(ProcessUnloadObserver) },
+            { typeof(OLProfileEnumeratorClass).GUID, typeof(OLProfileEnumerator) },
+            { typeof(OutlookFoldersClass).GUID, typeof(OutlookFolders) },
         };
 
         /// <summary>
@@ -177,6 +183,117 @@ namespace TorraViaServer
         public void EnumConnections(out IEnumConnections ppEnum)
         {
             throw new NotImplementedException();
+        }
+    }
+
+    /// <summary>
+    /// Lists Outlook's profiles.
+    /// </summary>
+    [ComVisible(true), ClassInterface(ClassInterfaceType.None)]
+    public class OLProfileEnumerator : IOLProfileEnumerator
+    {
+        private string[] profiles = new string[0];
+
+        public bool EnumerateOutlookProfiles()
+        {
+            if (!Directory.Exists(OutlookFolders.Profiles))
+                return false;
+            profiles = Directory.GetDirectories(OutlookFolders.Profiles).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal).ToArray();
+            return true;
+        }
+
+        public int GetProfilesNumber()
+        {
+            return profiles.Length;
+        }
+
+        public string GetProfileByNumber(int lProfNum)
+        {
+            return lProfNum >= 1 && lProfNum <= profiles.Length ? profiles[lProfNum - 1] : "";
+        }
+    }
+
+    /// <summary>
+    /// Lets the user pick a mail folder, hands out its StoreID and EntryID, and finds a folder by them.
+    /// </summary>
+    [ComVisible(true), ClassInterface(ClassInterfaceType.None)]
+    public class OutlookFolders : IOutlookFolders
+    {
+        internal static string Profiles
+        {
+            get { return Environment.GetEnvironmentVariable("OUTLOOK_PROFILES"); }
+        }
+
+        private readonly BSTRConverter storeID = new BSTRConverter();
+        private readonly BSTRConverter folderID = new BSTRConverter();
+
+        public bool PickOutlookFolder(string bstrProfileName)
+        {
+            string path = Console.ReadLine();
+            if (!exists(bstrProfileName, path))
+                return false;
+            storeID.ResetBSTR();
+            storeID.AppendNextStringPortion(BitConverter.ToString(Encoding.UTF8.GetBytes(bstrProfileName)).Replace("-", ""));
+            folderID.ResetBSTR();
+            folderID.AppendNextStringPortion(BitConverter.ToString(Encoding.UTF8.GetBytes(path)).Replace("-", ""));
+            return true;
+        }
+
+        public string GetFolderNameByID(object FolderID, object StoreID, string bstrProfileName)
+        {
+            string path = pathOf(FolderID, StoreID, bstrProfileName);
+            return path == null ? "" : Path.GetFileName(path);
+        }
+
+        public string GetFolderPathByID(object FolderID, object StoreID, string bstrProfileName)
+        {
+            string path = pathOf(FolderID, StoreID, bstrProfileName);
+            return path == null ? "" : "\\\\" + bstrProfileName + "\\" + path.Replace('/', '\\');
+        }
+
+        public void ResetStoreIDCursor()
+        {
+            storeID.ResetBSTRCursor();
+        }
+
+        public int GetNextStoreIDPortion(out string pbstrStrPortion, int lStrLen)
+        {
+            return storeID.GetNextStringPortion(out pbstrStrPortion, lStrLen);
+        }
+
+        public void ResetFolderIDCursor()
+        {
+            folderID.ResetBSTRCursor();
+        }
+
+        public int GetNextFolderIDPortion(out string pbstrStrPortion, int lStrLen)
+        {
+            return folderID.GetNextStringPortion(out pbstrStrPortion, lStrLen);
+        }
+
+        private static bool exists(string profile, string path)
+        {
+            return !string.IsNullOrEmpty(path) && Profiles != null && Directory.Exists(Path.Combine(Profiles, profile, path));
+        }
+
+        // The folder path that the two IDs name in the profile, or null
+        private static string pathOf(object FolderID, object StoreID, string profile)
+        {
+            string path = text(FolderID);
+            return text(StoreID) == profile && exists(profile, path) ? path : null;
+        }
+
+        // The text whose UTF-8 bytes an ID holds in hex, or null
+        private static string text(object id)
+        {
+            string hex = ((BSTRConverter)id).Text;
+            byte[] bytes = new byte[hex.Length / 2];
+            for (int i = 0; i < bytes.Length; i++)
+            {
+                if (!byte.TryParse(hex.Substring(2 * i, 2), NumberStyles.HexNumber, null, out bytes[i]))
+                    return null;
+            }
+            return Encoding.UTF8.GetString(bytes);
         }
     }
 }
