@@ -72,8 +72,9 @@ namespace TorraVia.Example
                 folderID += portion;
             Console.WriteLine(storeID);
             Console.WriteLine(folderID);
-            Console.WriteLine(folders.GetFolderNameByID(fill(folderID, 250), fill(storeID, 250), profile));
-            Console.WriteLine(folders.GetFolderPathByID(fill(folderID, 250), fill(storeID, 250), profile));
+            BSTRConverter keptFolderID = fill(folderID, 250), keptStoreID = fill(storeID, 250);
+            Console.WriteLine(folders.GetFolderNameByID(keptFolderID, keptStoreID, profile));
+            Console.WriteLine(folders.GetFolderPathByID(keptFolderID, keptStoreID, profile));
             return 0;
         }
 

@@ -232,11 +232,16 @@ namespace TorraViaServer
             string path = Console.ReadLine();
             if (!exists(bstrProfileName, path))
                 return false;
-            storeID.ResetBSTR();
-            storeID.AppendNextStringPortion(BitConverter.ToString(Encoding.UTF8.GetBytes(bstrProfileName)).Replace("-", ""));
-            folderID.ResetBSTR();
-            folderID.AppendNextStringPortion(BitConverter.ToString(Encoding.UTF8.GetBytes(path)).Replace("-", ""));
+            hold(storeID, bstrProfileName);
+            hold(folderID, path);
             return true;
+        }
+
+        // An ID holds the upper-case hex of a text's UTF-8 bytes
+        private static void hold(BSTRConverter id, string text)
+        {
+            id.ResetBSTR();
+            id.AppendNextStringPortion(BitConverter.ToString(Encoding.UTF8.GetBytes(text)).Replace("-", ""));
         }
 
         public string GetFolderNameByID(object FolderID, object StoreID, string bstrProfileName)
