@@ -27,6 +27,12 @@ namespace Alsavan.Navision.Tests
                 return image.Size;
         }
 
+        private static ImageFormat formatOf(string path)
+        {
+            using (Image image = Image.FromFile(path))
+                return image.RawFormat;
+        }
+
         [Fact]
         public void SaveImageInNewFormatEncodesByExtension()
         {
@@ -52,6 +58,8 @@ namespace Alsavan.Navision.Tests
             Assert.Equal(new Size(10, 5), sizeOf(result));
             Assert.Equal("True", utils.resizeImage(source, result, 30, 5));
             Assert.Equal(new Size(10, 5), sizeOf(result));
+            Assert.Equal("True", utils.resizeImage(source, Path.Combine(dir, "result.jpg"), 10, 10));
+            Assert.Equal(ImageFormat.Jpeg, formatOf(Path.Combine(dir, "result.jpg")));
             Assert.StartsWith("Error: ", utils.resizeImage(Path.Combine(dir, "missing.bmp"), result, 10, 10));
         }
 
@@ -62,6 +70,8 @@ namespace Alsavan.Navision.Tests
 
             Assert.Equal("True", utils.resizeImagePercentage(bitmap(40, 20), result, 50));
             Assert.Equal(new Size(20, 10), sizeOf(result));
+            Assert.Equal("True", utils.resizeImagePercentage(bitmap(40, 20), Path.Combine(dir, "result.bmp"), 50));
+            Assert.Equal(ImageFormat.Bmp, formatOf(Path.Combine(dir, "result.bmp")));
         }
 
         [Fact]

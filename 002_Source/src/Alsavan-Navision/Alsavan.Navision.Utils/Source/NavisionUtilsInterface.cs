@@ -83,15 +83,16 @@ namespace NavisionUtils
         {
             string returnValue = "False";
             bool foundCodec = false;
+            Bitmap bitMap = null;
 
             try
             {
                 // Load image
-                Bitmap bitMap = new Bitmap(filePath);
+                bitMap = new Bitmap(filePath);
 
                 // Get image extention
                 string[] partsResult = destinationPath.Split('.');
-                string extention = partsResult[partsResult.Length - 1];
+                string extention = partsResult[partsResult.Length - 1].ToLowerInvariant();
 
                 // Create the quality encoder
                 EncoderParameter encoderParam = new EncoderParameter(Encoder.Quality, (long)quality);
@@ -145,6 +146,12 @@ namespace NavisionUtils
             {
                 returnValue = "Error: " + ex.Message;
             }
+            finally
+            {
+                // Release the original image
+                if (bitMap != null)
+                    bitMap.Dispose();
+            }
 
             return returnValue;
         }
@@ -166,6 +173,27 @@ namespace NavisionUtils
         }
 
         /// <summary>
+        /// Get image format.
+        /// </summary>
+        /// <param name="filePath">Path whose extention names the format.</param>
+        /// <returns>Returns the image format for the extention, PNG for any other extention.</returns>
+        private ImageFormat getImageFormat(string filePath)
+        {
+            string[] partsResult = filePath.Split('.');
+            string extention = partsResult[partsResult.Length - 1].ToLowerInvariant();
+
+            if ((extention == "jpeg") || (extention == "jpg"))
+                return ImageFormat.Jpeg;
+            else if (extention == "bmp")
+                return ImageFormat.Bmp;
+            else if (extention == "gif")
+                return ImageFormat.Gif;
+            else if ((extention == "tiff") || (extention == "tif"))
+                return ImageFormat.Tiff;
+            return ImageFormat.Png;
+        }
+
+        /// <summary>
         /// Resizes an image and saves it to a new file.
         /// </summary>
         /// <param name="filePath">Storage path for the original file.</param>
@@ -176,11 +204,12 @@ namespace NavisionUtils
         public string resizeImage(string filePath, string destinationPath, int width, int height)
         {
             string returnValue = "False";
+            Image image = null;
 
             try
             {
                 // Original image
-                Image image = new Bitmap(filePath);
+                image = new Bitmap(filePath);
                 int imageWidth = image.Width;
                 int imageHeight = image.Height;
 
@@ -216,7 +245,7 @@ namespace NavisionUtils
 
                 // Save image
                 Image saveImage = originalMap;
-                saveImage.Save(destinationPath);
+                saveImage.Save(destinationPath, getImageFormat(destinationPath));
 
                 // Dispose object
                 saveImage.Dispose();
@@ -227,6 +256,12 @@ namespace NavisionUtils
             catch (Exception ex)
             {
                 returnValue = "Error: " + ex.Message;
+            }
+            finally
+            {
+                // Release the original image
+                if (image != null)
+                    image.Dispose();
             }
 
             return returnValue;
@@ -242,11 +277,12 @@ namespace NavisionUtils
         public string resizeImagePercentage(string filePath, string destinationPath, float percent)
         {
             string returnValue = "False";
+            Image image = null;
 
             try
             {
                 // Original image
-                Image image = new Bitmap(filePath);
+                image = new Bitmap(filePath);
                 int imageWidth = image.Width;
                 int imageHeight = image.Height;
 
@@ -269,7 +305,7 @@ namespace NavisionUtils
 
                 // Save image
                 Image saveImage = originalMap;
-                saveImage.Save(destinationPath);
+                saveImage.Save(destinationPath, getImageFormat(destinationPath));
 
                 // Dispose object
                 saveImage.Dispose();
@@ -280,6 +316,12 @@ namespace NavisionUtils
             catch (Exception ex)
             {
                 returnValue = "Error: " + ex.Message;
+            }
+            finally
+            {
+                // Release the original image
+                if (image != null)
+                    image.Dispose();
             }
 
             return returnValue;
@@ -300,7 +342,7 @@ namespace NavisionUtils
                 // Figure out what the output format is
                 int format = 8; // wdFormatHTML
                 string[] partsResult = htmlFilePath.Split('.');
-                string extention = partsResult[partsResult.Length - 1];
+                string extention = partsResult[partsResult.Length - 1].ToLowerInvariant();
 
                 if (extention == "mhtml")
                 {
