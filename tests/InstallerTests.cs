@@ -48,7 +48,7 @@ namespace Alsavan.Navision.Tests
         {
             layOut("Alsavan.Navision.Utils.dll", "regasm.exe", "gacutil.exe");
 
-            Assert.Equal(dir, install(dir)["TargetDir"]);
+            Assert.Equal(dir, install(Directory.CreateDirectory(dir + "elsewhere").FullName)["TargetDir"]);
             Assert.True(Directory.Exists(Path.Combine(dir, "prefix/lib/mono/gac/Alsavan.Navision.Utils")));
         }
 
@@ -58,8 +58,9 @@ namespace Alsavan.Navision.Tests
             layOut("Alsavan.Navision.Utils.dll");
             Assert.Equal("Failed to install the Alsavan Navision Utils DLL", Assert.Throws<InstallException>(() => install(dir)).Message);
 
+            File.Delete(dir + "Alsavan.Navision.Utils.dll");
             layOut("regasm.exe", "gacutil.exe");
-            Assert.Equal("Failed to install the Alsavan Navision Utils DLL", Assert.Throws<InstallException>(() => install(Directory.CreateDirectory(dir + "elsewhere").FullName)).Message);
+            Assert.Equal("Failed to install the Alsavan Navision Utils DLL", Assert.Throws<InstallException>(() => install(dir)).Message);
         }
     }
 }

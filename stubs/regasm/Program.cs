@@ -1,4 +1,5 @@
 // Stand-in for the .NET Framework's RegAsm.exe, which only Windows has.
+// It takes the assembly's path, /codebase and /tlb:<file>, and refuses any other option.
 // It loads the assembly and lists the classes that RegAsm would register for COM,
 // but there is no registry or type library to write here: nothing is written.
 using System;
@@ -20,6 +21,11 @@ namespace RegAsm
                     tlb = arg.Substring(5);
                 else if (!arg.StartsWith("/"))
                     path = arg;
+                else if (!arg.Equals("/codebase", StringComparison.OrdinalIgnoreCase))
+                {
+                    Console.WriteLine("RegAsm : error RA0000 : Unknown option " + arg);
+                    return 100;
+                }
             }
 
             Assembly assembly;

@@ -38,7 +38,8 @@ namespace NavisionUtils
                 // Regasm
                 string cmd1 = targetDir + "regasm.exe";
                 string args1 = "\"" + "Alsavan.Navision.Utils.dll" + "\" /codebase /tlb:\"" + "Alsavan.Navision.Utils.tlb" + "\"";
-                ProcessStartInfo startinfo = new ProcessStartInfo(cmd1, "/c " + args1);
+                ProcessStartInfo startinfo = new ProcessStartInfo(cmd1, args1);
+                startinfo.WorkingDirectory = targetDir;
                 startinfo.RedirectStandardOutput = true;
                 startinfo.UseShellExecute = false;
                 startinfo.CreateNoWindow = true;
@@ -46,6 +47,8 @@ namespace NavisionUtils
                 prc.StartInfo = startinfo;
                 prc.Start();
                 string result1 = prc.StandardOutput.ReadToEnd();
+                prc.WaitForExit();
+                prc.Dispose();
 
                 /* Validate result */
                 if (!result1.Contains("type library was registered successfully"))
@@ -62,6 +65,8 @@ namespace NavisionUtils
                 prc2.StartInfo = startinfo2;
                 prc2.Start();
                 string result2 = prc2.StandardOutput.ReadToEnd();
+                prc2.WaitForExit();
+                prc2.Dispose();
 
                 /* Validate result */
                 if (!result2.Contains("Assembly successfully added to the cache"))
