@@ -233,10 +233,10 @@ namespace NavisionUtils
                 int newImageHeight = (int)(imageHeight * scaleImage);
 
                 // New image
-                Bitmap originalMap = new Bitmap(newImageWidth, newImageHeight);
+                Bitmap newBitmap = new Bitmap(newImageWidth, newImageHeight);
 
                 // Create the scale for the new image
-                Graphics scale = Graphics.FromImage((Image)originalMap);
+                Graphics scale = Graphics.FromImage(newBitmap);
                 scale.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                 scale.DrawImage(image, 0, 0, newImageWidth, newImageHeight);
 
@@ -244,12 +244,10 @@ namespace NavisionUtils
                 image.Dispose();
 
                 // Save image
-                Image saveImage = originalMap;
-                saveImage.Save(destinationPath, getImageFormat(destinationPath));
+                newBitmap.Save(destinationPath, getImageFormat(destinationPath));
 
                 // Dispose object
-                saveImage.Dispose();
-                originalMap.Dispose();
+                newBitmap.Dispose();
 
                 returnValue = "True";
             }
@@ -293,10 +291,10 @@ namespace NavisionUtils
                 int newImageHeight = (int)(imageHeight * scaleImage);
                 
                 // New image
-                Bitmap originalMap = new Bitmap(newImageWidth, newImageHeight);
+                Bitmap newBitmap = new Bitmap(newImageWidth, newImageHeight);
 
                 // Create the scale for the new image
-                Graphics scale = Graphics.FromImage((Image)originalMap);
+                Graphics scale = Graphics.FromImage(newBitmap);
                 scale.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                 scale.DrawImage(image, 0, 0, newImageWidth, newImageHeight);
 
@@ -304,12 +302,10 @@ namespace NavisionUtils
                 image.Dispose();
 
                 // Save image
-                Image saveImage = originalMap;
-                saveImage.Save(destinationPath, getImageFormat(destinationPath));
+                newBitmap.Save(destinationPath, getImageFormat(destinationPath));
 
                 // Dispose object
-                saveImage.Dispose();
-                originalMap.Dispose();
+                newBitmap.Dispose();
 
                 returnValue = "True";
             }
