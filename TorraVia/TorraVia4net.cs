@@ -83,10 +83,8 @@ namespace TorraVia
 		private System.Runtime.InteropServices.ComTypes.IConnectionPoint m_ConnectionPoint;
 		private void Init()
 		{
-			System.Runtime.InteropServices.ComTypes.IConnectionPoint tmp;
-			Guid g = new Guid(new Byte[] { 117, 173, 136, 193, 16, 91, 29, 65, 167, 193, 43, 93, 193, 248, 161, 116 });
-			this.m_ConnectionPointContainer.FindConnectionPoint(ref g, out tmp);
-			this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)tmp;
+			Guid g = typeof(_IIProcessUnloadObserverEvents).GUID;
+			this.m_ConnectionPointContainer.FindConnectionPoint(ref g, out this.m_ConnectionPoint);
 			this.m_aEventSinkHelpers = new ArrayList();
 		}
 		public event _IIProcessUnloadObserverEvents_OnUnloadEventHandler OnUnload
@@ -101,9 +99,7 @@ namespace TorraVia
 					this.Init();
 				}
 				TorraVia._IIProcessUnloadObserverEvents_SinkHelper helper = new TorraVia._IIProcessUnloadObserverEvents_SinkHelper();
-				int dwCookie = 0;
-				this.m_ConnectionPoint.Advise(helper, out dwCookie);
-				helper.m_dwCookie = dwCookie;
+				this.m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
 				helper.m_OnUnloadDelegate = value;
 				this.m_aEventSinkHelpers.Add(helper);
 			}
